@@ -56,6 +56,13 @@ namespace UpdateDRALAVIA
             }
         }
 
+        // liest die basisadresse des ftp-servers aus der App.config
+        public static string FtpServer()
+        {
+            AppSettingsReader ConfigReader = new AppSettingsReader();
+            return (string)ConfigReader.GetValue("FtpServer", typeof(string));
+        }
+
         #region HelperMethods
         // legt eine konfigurationsdatei für den Upload neu an
         private static void createNewConfigFile(string file)
