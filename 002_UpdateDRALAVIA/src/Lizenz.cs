@@ -80,9 +80,8 @@ namespace UpdateDRALAVIA
         {
             System.Security.Cryptography.TripleDESCryptoServiceProvider tdsp = new System.Security.Cryptography.TripleDESCryptoServiceProvider();
             tdsp.IV = new byte[8];
-            System.Security.Cryptography.PasswordDeriveBytes pdb = new System.Security.Cryptography.PasswordDeriveBytes
-                (password, new byte[] {});
-            tdsp.Key = pdb.CryptDeriveKey("RC2", "MD5", 128, new byte[8]);
+            // CryptDeriveKey("RC2", "MD5", 128, ...) gives the MD5 hash of the password; derived here, as Mono has no CryptoAPI
+            tdsp.Key = System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.UTF8Encoding.UTF8.GetBytes(password));
             MemoryStream msEncrypt = new MemoryStream(plainMessage.Length * 2);
             System.Security.Cryptography.CryptoStream encStream = new System.Security.Cryptography.CryptoStream(msEncrypt, tdsp.CreateEncryptor(), 
                 System.Security.Cryptography.CryptoStreamMode.Write);
@@ -98,9 +97,8 @@ namespace UpdateDRALAVIA
         private static string DecryptMessage(string encryptedBase64, string password)
         {
             System.Security.Cryptography.TripleDESCryptoServiceProvider tdsp = new System.Security.Cryptography.TripleDESCryptoServiceProvider();
-            System.Security.Cryptography.PasswordDeriveBytes pdb = new System.Security.Cryptography.PasswordDeriveBytes(password, new byte[] {});
             tdsp.IV = new byte[8];
-            tdsp.Key = pdb.CryptDeriveKey("RC2", "MD5", 128, new byte[8]);
+            tdsp.Key = System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.UTF8Encoding.UTF8.GetBytes(password));
             byte[] decryptedBytes = Convert.FromBase64String(encryptedBase64);
             MemoryStream msDecrypt = new MemoryStream(encryptedBase64.Length);
             System.Security.Cryptography.CryptoStream encStream =
