@@ -23,7 +23,7 @@ namespace SwitchUpdateApplication
             Console.WriteLine("...restart Application");
             Thread.Sleep(200);
 
-            if (System.IO.File.Exists(tempDir + "Data\\UpdateDRALAVIA.exe"))
+            if (System.IO.File.Exists(tempDir + "\\UpdateDRALAVIA.exe"))
             {
                 try
                 {
@@ -38,7 +38,7 @@ namespace SwitchUpdateApplication
                    new Exception("File already in use: " + basicPath() + "Data\\UpdateDRALAVIA.exe"));
                 }
             }
-            if (System.IO.File.Exists(tempDir + "Data\\UpdateDRALAVIA.exe.config"))
+            if (System.IO.File.Exists(tempDir + "\\UpdateDRALAVIA.exe.config"))
             {
                 try
                 {
