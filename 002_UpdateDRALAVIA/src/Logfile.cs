@@ -119,9 +119,8 @@ namespace UpdateDRALAVIA
 
             StreamWriter m_streamWriter = new StreamWriter(FS, Encoding.Default);
 
-            // The span is timeFrom minus timeTo, so it is positive only when timeFrom is the later
-            // time.
-            m_streamWriter.WriteLine("Download Time From: \"{0}\" To: \"{1}\" TimeSpan in Min: \"{2}\"",timeFrom.ToString(),timeTo.ToString(),(timeFrom-timeTo).TotalMinutes);
+            // The span runs from timeFrom to timeTo.
+            m_streamWriter.WriteLine("Download Time From: \"{0}\" To: \"{1}\" TimeSpan in Min: \"{2}\"",timeFrom.ToString(),timeTo.ToString(),(timeTo-timeFrom).TotalMinutes);
             m_streamWriter.Close();
             FS.Close();
 
