@@ -1,0 +1,51 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace UpdateDRALAVIA.Tests
+{
+    public class ProgramTests
+    {
+        // J1: without a licence for this machine the start ends at the gate
+        [Fact]
+        public void StartWithoutLicenceEndsAtTheGate()
+        {
+            using (Layout layout = new Layout())
+            {
+                string exe = layout.CopyProgram("UpdateDRALAVIA.exe");
+                ProcessStartInfo psi = new ProcessStartInfo(exe);
+                psi.WorkingDirectory = layout.Data;
+                psi.UseShellExecute = false;
+                Process updater = Process.Start(psi);
+
+                Assert.True(updater.WaitForExit(60000));
+                Assert.Equal(0, new FileInfo(Path.Combine(layout.Data, "Lizenz.lic")).Length);
+                // the Upload window would have created its settings
+                Assert.False(File.Exists(Path.Combine(layout.Data, "UpdateConfigs.config")));
+            }
+        }
+
+        // J4: the new updater and its config are taken from %temp%, then the updater is restarted
+        [Fact]
+        public void SwitchUpdateApplicationSwapsInTheNewUpdaterAndRestartsIt()
+        {
+            using (Layout layout = new Layout())
+            {
+                string switcher = layout.CopyProgram("SwitchUpdateApplication.exe");
+                File.WriteAllText(Path.Combine(layout.Data, "UpdateDRALAVIA.exe"), "alte Version");
+                File.WriteAllText(Path.Combine(layout.Data, "UpdateDRALAVIA.exe.config"), "alte Version");
+                File.Copy(Layout.Program("UpdateDRALAVIA.exe"), Path.Combine(layout.Temp, "UpdateDRALAVIA.exe"));
+                File.WriteAllText(Path.Combine(layout.Temp, "UpdateDRALAVIA.exe.config"), "<configuration />");
+                ProcessStartInfo psi = new ProcessStartInfo(switcher);
+                psi.WorkingDirectory = layout.Data;
+                psi.UseShellExecute = false;
+
+                Assert.True(Process.Start(psi).WaitForExit(60000));
+                Assert.Equal(File.ReadAllBytes(Layout.Program("UpdateDRALAVIA.exe")), File.ReadAllBytes(Path.Combine(layout.Data, "UpdateDRALAVIA.exe")));
+                Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(layout.Data, "UpdateDRALAVIA.exe.config")));
+                // the restarted updater reads its licence at the gate
+                Assert.True(Layout.WaitFor(() => File.Exists(Path.Combine(layout.Data, "Lizenz.lic"))));
+            }
+        }
+    }
+}
