@@ -125,7 +125,7 @@ namespace UpdateDRALAVIA
             {
                 if (ldata.remainingOpeningsCnt != 0)
                 {
-                    if (ldata.remainingOpeningsCnt != 0)
+                    if (ldata.remainingOpeningsCnt != -1)
                     {
                         ldata.remainingOpeningsCnt = ldata.remainingOpeningsCnt - 1;
                     }
