@@ -47,5 +47,26 @@ namespace UpdateDRALAVIA.Tests
                 Assert.True(Layout.WaitFor(() => File.Exists(Path.Combine(layout.Data, "Lizenz.lic"))));
             }
         }
+
+        // J4, J10: an updater that cannot be replaced is written to SwitchUpdateApplication's own log
+        [Fact]
+        public void SwitchUpdateApplicationLogsAnUpdaterItCannotReplace()
+        {
+            using (Layout layout = new Layout())
+            {
+                string switcher = layout.CopyProgram("SwitchUpdateApplication.exe");
+                Directory.CreateDirectory(Path.Combine(layout.Data, "UpdateDRALAVIA.exe"));
+                File.Copy(Layout.Program("UpdateDRALAVIA.exe"), Path.Combine(layout.Temp, "UpdateDRALAVIA.exe"));
+                ProcessStartInfo psi = new ProcessStartInfo(switcher);
+                psi.WorkingDirectory = layout.Data;
+                psi.UseShellExecute = false;
+                psi.RedirectStandardError = true;
+                Process process = Process.Start(psi);
+                process.StandardError.ReadToEnd();
+
+                Assert.True(process.WaitForExit(60000));
+                Assert.Contains("File already in use: ", layout.Log());
+            }
+        }
     }
 }
