@@ -31,6 +31,19 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
+        // J2: with the server unreachable the failure is logged and the window closes
+        [Fact]
+        public void UploadLogsAnUnreachableServer()
+        {
+            using (Layout layout = new Layout())
+            {
+                Application.Run(new Upload(new string[0]));
+
+                Assert.False(File.Exists(Path.Combine(layout.Temp, "UpdateDRALAVIA.exe")));
+                Assert.Contains("Upload_Shown", layout.Log());
+            }
+        }
+
         // J2, RestartUpload=0: the Download window runs instead
         [Fact]
         public void UploadWithoutRestartRunsTheDownloadWindow()
@@ -79,6 +92,25 @@ namespace UpdateDRALAVIA.Tests
                 Assert.Equal("neu", File.ReadAllText(changed.Replace(layout.Server, layout.Root)));
                 // HotFix left the server's licence list alone: the local key is no old-scheme key
                 Assert.Equal("Feuerwehr Test = Kunde-1", File.ReadAllText(Path.Combine(layout.Server, "Identify-Airbag-System/Admin/Lizenzen.txt")));
+                Assert.Contains("Download Time From", layout.Log());
+            }
+        }
+
+        // J3: deleteWholePics=1 deletes the local pictures before the lists are compared
+        [Fact]
+        public void DownloadDeletesThePicturesWhenAskedTo()
+        {
+            using (Layout layout = new Layout())
+            {
+                Lizenz.setLizenzKey("Kunde-1");
+                layout.WriteFile("Identify-Airbag-System/Data/UpdateConfigs.config", "[RestartUpload=1]\n[deleteWholePics=1]\n");
+                string localOnly = layout.WriteFile("Identify-Airbag-System/Pics/nurLokal.jpg", "alt");
+                layout.PublishServer("Kunde-1");
+                layout.StartFtp();
+
+                Application.Run(new Download(false));
+
+                Assert.False(File.Exists(localOnly));
                 Assert.Contains("Download Time From", layout.Log());
             }
         }
