@@ -41,6 +41,18 @@ namespace UpdateDRALAVIA.Tests
             return Path.Combine(Data, name);
         }
 
+        // starts a program of the Data folder there; its error output is read and dropped
+        public Process Start(string exe)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo(exe);
+            psi.WorkingDirectory = Data;
+            psi.UseShellExecute = false;
+            psi.RedirectStandardError = true;
+            Process process = Process.Start(psi);
+            process.BeginErrorReadLine();
+            return process;
+        }
+
         // writes a file below the root (local) or below the server folder; its write time is set when given
         public string WriteFile(string relativePath, string content, DateTime? time = null, bool onServer = false)
         {

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -13,12 +12,7 @@ namespace UpdateDRALAVIA.Tests
             using (Layout layout = new Layout())
             {
                 string exe = layout.CopyProgram("UpdateDRALAVIA.exe");
-                ProcessStartInfo psi = new ProcessStartInfo(exe);
-                psi.WorkingDirectory = layout.Data;
-                psi.UseShellExecute = false;
-                Process updater = Process.Start(psi);
-
-                Assert.True(updater.WaitForExit(60000));
+                Assert.True(layout.Start(exe).WaitForExit(60000));
                 Assert.Equal(0, new FileInfo(Path.Combine(layout.Data, "Lizenz.lic")).Length);
                 // the Upload window would have created its settings
                 Assert.False(File.Exists(Path.Combine(layout.Data, "UpdateConfigs.config")));
@@ -36,11 +30,8 @@ namespace UpdateDRALAVIA.Tests
                 File.WriteAllText(Path.Combine(layout.Data, "UpdateDRALAVIA.exe.config"), "alte Version");
                 File.Copy(Layout.Program("UpdateDRALAVIA.exe"), Path.Combine(layout.Temp, "UpdateDRALAVIA.exe"));
                 File.WriteAllText(Path.Combine(layout.Temp, "UpdateDRALAVIA.exe.config"), "<configuration />");
-                ProcessStartInfo psi = new ProcessStartInfo(switcher);
-                psi.WorkingDirectory = layout.Data;
-                psi.UseShellExecute = false;
 
-                Assert.True(Process.Start(psi).WaitForExit(60000));
+                Assert.True(layout.Start(switcher).WaitForExit(60000));
                 Assert.Equal(File.ReadAllBytes(Layout.Program("UpdateDRALAVIA.exe")), File.ReadAllBytes(Path.Combine(layout.Data, "UpdateDRALAVIA.exe")));
                 Assert.Equal("<configuration />", File.ReadAllText(Path.Combine(layout.Data, "UpdateDRALAVIA.exe.config")));
                 // the restarted updater reads its licence at the gate
@@ -57,14 +48,8 @@ namespace UpdateDRALAVIA.Tests
                 string switcher = layout.CopyProgram("SwitchUpdateApplication.exe");
                 Directory.CreateDirectory(Path.Combine(layout.Data, "UpdateDRALAVIA.exe"));
                 File.Copy(Layout.Program("UpdateDRALAVIA.exe"), Path.Combine(layout.Temp, "UpdateDRALAVIA.exe"));
-                ProcessStartInfo psi = new ProcessStartInfo(switcher);
-                psi.WorkingDirectory = layout.Data;
-                psi.UseShellExecute = false;
-                psi.RedirectStandardError = true;
-                Process process = Process.Start(psi);
-                process.StandardError.ReadToEnd();
 
-                Assert.True(process.WaitForExit(60000));
+                Assert.True(layout.Start(switcher).WaitForExit(60000));
                 Assert.Contains("File already in use: ", layout.Log());
             }
         }
