@@ -68,6 +68,7 @@ namespace UpdateDRALAVIA
 
                             //first line should be skipped
                             line = fileReader.ReadLine();
+                            if (line[0] != '[')
                             do
                             {
                                 string[] values = null;

@@ -50,6 +50,9 @@ namespace UpdateDRALAVIA.Tests
 
                 Assert.Equal(new[] { "Data/update.ini=4", "Pics/fehlt.jpg=3", "Pics/geaendert.jpg=2" },
                     Entries(iniFileManagement.compareIniFiles(server, local, "Files")));
+                // a local list without files: every server entry is fetched
+                string empty = layout.WriteFile("empty.ini", "[Files]\n[endOfFiles]\n");
+                Assert.Equal(4, iniFileManagement.compareIniFiles(server, empty, "Files").Count);
             }
         }
 
