@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -39,18 +40,25 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J4, J10: an updater that cannot be replaced is written to SwitchUpdateApplication's own log
+        // J4, J10: an updater that is in use cannot be replaced: it is kept, and this is written to
+        // SwitchUpdateApplication's own log
         [Fact]
         public void SwitchUpdateApplicationLogsAnUpdaterItCannotReplace()
         {
             using (Layout layout = new Layout())
             {
                 string switcher = layout.CopyProgram("SwitchUpdateApplication.exe");
-                Directory.CreateDirectory(Path.Combine(layout.Data, "UpdateDRALAVIA.exe"));
+                // a running native program, whose file Linux, like Windows, does not let be written
+                string inUse = Path.Combine(layout.Data, "UpdateDRALAVIA.exe");
+                File.Copy("/bin/sleep", inUse);
                 File.Copy(Layout.Program("UpdateDRALAVIA.exe"), Path.Combine(layout.Temp, "UpdateDRALAVIA.exe"));
-
-                Assert.True(layout.Start(switcher).WaitForExit(60000));
+                using (Process running = Process.Start(new ProcessStartInfo(inUse, "60") { UseShellExecute = false }))
+                {
+                    Assert.True(layout.Start(switcher).WaitForExit(60000));
+                    running.Kill();
+                }
                 Assert.Contains("File already in use: ", layout.Log());
+                Assert.Equal(File.ReadAllBytes("/bin/sleep"), File.ReadAllBytes(inUse));
             }
         }
     }

@@ -27,8 +27,7 @@ namespace SwitchUpdateApplication
             {
                 try
                 {
-                    File.Delete(basicPath() + "Data\\UpdateDRALAVIA.exe");
-                    File.Copy(tempDir + "\\UpdateDRALAVIA.exe", basicPath() + "Data\\UpdateDRALAVIA.exe");
+                    File.Copy(tempDir + "\\UpdateDRALAVIA.exe", basicPath() + "Data\\UpdateDRALAVIA.exe", true);
 
                 }
                 catch
@@ -42,8 +41,7 @@ namespace SwitchUpdateApplication
             {
                 try
                 {
-                    File.Delete(basicPath() + "Data\\UpdateDRALAVIA.exe.config");
-                    File.Copy(tempDir + "\\UpdateDRALAVIA.exe.config", basicPath() + "Data\\UpdateDRALAVIA.exe.config");
+                    File.Copy(tempDir + "\\UpdateDRALAVIA.exe.config", basicPath() + "Data\\UpdateDRALAVIA.exe.config", true);
 
                 }
                 catch
