@@ -94,7 +94,7 @@ namespace UpdateDRALAVIA
                 StreamWriter w_Datei = new StreamWriter(logFile, System.Text.Encoding.Default);
 
                 w_Datei.WriteLine("Download Time From: \"{0}\" To: \"{1}\" TimeSpan in Min: \"{2}\"", 
-                    timeFrom.ToString(), timeTo.ToString(), (timeFrom - timeTo).TotalMinutes);
+                    timeFrom.ToString(), timeTo.ToString(), (timeTo - timeFrom).TotalMinutes);
 
                 w_Datei.Close();
                 logFile.Close();
