@@ -44,9 +44,10 @@ namespace UpdateDRALAVIA
             }catch(Exception ex)
             {
                 log.writeLogFile("-E- Update DRALAVIA", "Versuch eine Verbindung zu erstellen und eine Antwort zu erhalten",ex);
+                success = -1;
             }
             request.Abort();
-            // Always returns 0; a failed response is only logged.
+            // Returns 0, or -1 when the server's response is a failure.
             return success;
         }
     }
