@@ -28,7 +28,7 @@ namespace UpdateDRALAVIA
 
         public static void IniWriteValue(string Section, string Key, string Value, string path)
         {
-            long success = WritePrivateProfileString(Section, Key, Value, path);
+            WritePrivateProfileString(Section, Key, Value, path);
         }
 
         // Read Data Value From the Ini File
@@ -71,8 +71,7 @@ namespace UpdateDRALAVIA
                             if (line[0] != '[')
                             do
                             {
-                                string[] values = null;
-                                values = line.Split('=');
+                                string[] values = line.Split('=');
                                 // Each line must hold an '=', otherwise values[1] is out of range;
                                 // only the first two parts are kept, so a value with another '='
                                 // is cut short.
@@ -100,9 +99,9 @@ namespace UpdateDRALAVIA
             return fileNames;
         }
 
-        public static void fillNewIniFile(string iniPath, string stractPath){
+        public static void fillNewIniFile(string iniPath, string folderPath){
             string[] subDirs = null;
-            string tmpString = "";
+            string relativePath = "";
             try
             {
                 System.IO.File.Delete(iniPath);
@@ -112,9 +111,9 @@ namespace UpdateDRALAVIA
                 }
 
 
-                // Only files inside subfolders are listed; files directly in stractPath are
+                // Only files inside subfolders are listed; files directly in folderPath are
                 // skipped.
-                subDirs = Directory.GetDirectories(stractPath, @"*.*", SearchOption.AllDirectories);
+                subDirs = Directory.GetDirectories(folderPath, @"*.*", SearchOption.AllDirectories);
                 foreach (string subDir in subDirs)
                 {
                     try
@@ -126,18 +125,18 @@ namespace UpdateDRALAVIA
                                 if (rightDataType(file))
                                 {
                                     //cut path
-                                    int tmpInt = file.IndexOf("Identify-Airbag-System");
-                                    for (; tmpInt < file.Length; tmpInt++)
+                                    int charIndex = file.IndexOf("Identify-Airbag-System");
+                                    for (; charIndex < file.Length; charIndex++)
                                     {
-                                        tmpString += file[tmpInt];
+                                        relativePath += file[charIndex];
                                     }
 
                                     // The change time is stored as text in the current culture, so
                                     // both lists must be built with the same format to match.
-                                    WritePrivateProfileString("Files", tmpString, System.IO.File.GetLastWriteTime(file).ToString(), iniPath);
+                                    WritePrivateProfileString("Files", relativePath, System.IO.File.GetLastWriteTime(file).ToString(), iniPath);
                                 }
                                 //next item
-                                tmpString = "";
+                                relativePath = "";
                             }
                         }
                     }
@@ -177,19 +176,17 @@ namespace UpdateDRALAVIA
         public static List<myFileInfo> compareIniFiles(string firstIni, string secondIni, string selection)
         {
             List<myFileInfo> ListOfFiles = new List<myFileInfo>();
-            List<myFileInfo> serverFiles = new List<myFileInfo>();
-            List<myFileInfo> localFiles = new List<myFileInfo>();
-            serverFiles = IniReadAll(selection, firstIni);
-            localFiles = IniReadAll(selection, secondIni);
+            List<myFileInfo> serverFiles = IniReadAll(selection, firstIni);
+            List<myFileInfo> localFiles = IniReadAll(selection, secondIni);
 
 
             // Only server entries missing locally with the same path and time are returned; files
             // existing only locally are ignored.
-            foreach (myFileInfo test in serverFiles)
+            foreach (myFileInfo serverFile in serverFiles)
             {
-                if (!isInIni(test, localFiles))
+                if (!isInIni(serverFile, localFiles))
                 {
-                    ListOfFiles.Add(test);
+                    ListOfFiles.Add(serverFile);
                 }
             }
             return ListOfFiles;
@@ -202,7 +199,6 @@ namespace UpdateDRALAVIA
             var result = from it in ListOfFiles
                               where it.m_path == search.m_path && it.m_modTime == search.m_modTime
                               select 1;
-            int count = result.Count();
             // Entries whose path contains UPDATE.INI, in any case, are never treated as present,
             // so that file is always listed for update.
             if (result.Count() != 0 && search.m_path.ToUpper().IndexOf("UPDATE.INI")==-1)
