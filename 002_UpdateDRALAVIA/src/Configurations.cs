@@ -9,7 +9,6 @@ namespace UpdateDRALAVIA
     {
         public static bool DoStartNewExe()
         {
-            AppSettingsReader ConfigReader = new AppSettingsReader();
             int doNewStart = 0;
             string appConfigFile = Environment.CurrentDirectory + "\\UpdateConfigs.config";
             if (!File.Exists(appConfigFile))
@@ -29,7 +28,6 @@ namespace UpdateDRALAVIA
 
         public static bool DoRemovePics()
         {
-            AppSettingsReader ConfigReader = new AppSettingsReader();
             int doRemovePics = 0;
             string appConfigFile = Environment.CurrentDirectory + "\\UpdateConfigs.config";
             if (!File.Exists(appConfigFile))

@@ -13,7 +13,7 @@ namespace UpdateDRALAVIA
             {
                 if (args.Length > 0)
                 {
-                    preDownloadDone = (args[0] == "preDownloadDone") ? true : false;
+                    preDownloadDone = args[0] == "preDownloadDone";
                 }
 
                 Application.EnableVisualStyles();
