@@ -62,8 +62,7 @@ namespace UpdateDRALAVIA
                 {
                     strContent = System.IO.File.ReadAllText(myLogPath);
                 }
-                FileStream FS;
-                FS = new FileStream(myLogPath, FileMode.OpenOrCreate, FileAccess.Write);
+                FileStream FS = new FileStream(myLogPath, FileMode.OpenOrCreate, FileAccess.Write);
 
                 StreamWriter m_streamWriter = new StreamWriter(FS, Encoding.Default);
 
@@ -104,7 +103,6 @@ namespace UpdateDRALAVIA
         //writes a log File which shows how long the download will take
         public long writeLogFileDownloadTime(DateTime timeFrom, DateTime timeTo) {
 
-            long vid_Return = 0;
             string myLogPath = logPath + logFileName + GetDateName() + ".log";
             if (System.IO.File.Exists(myLogPath))
             {
@@ -113,9 +111,7 @@ namespace UpdateDRALAVIA
                 System.IO.File.Delete(myLogPath);
             }
 
-            FileStream FS;
-
-            FS = new FileStream(myLogPath, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream FS = new FileStream(myLogPath, FileMode.OpenOrCreate, FileAccess.Write);
 
             StreamWriter m_streamWriter = new StreamWriter(FS, Encoding.Default);
 
@@ -125,7 +121,7 @@ namespace UpdateDRALAVIA
             FS.Close();
 
 
-            return vid_Return;
+            return 0;
 
 
         }
@@ -159,13 +155,11 @@ namespace UpdateDRALAVIA
 
         private long GetErrorMessageBox(string i_ErrorText)
         {
-            long success = 0;
-
             // Shows a fixed message whatever text is passed, then ends the application.
             MessageBox.Show("Der Download schlug fehl. \n"+
                             "Bitte kontaktieren sie ihren Identify-Airbag-System Administrator (Feuerwehr Beispieldorf)", "Fatal Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             Application.Exit();
-            return success;
+            return 0;
         }
 
 

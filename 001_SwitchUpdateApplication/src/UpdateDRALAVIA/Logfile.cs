@@ -79,9 +79,6 @@ namespace UpdateDRALAVIA
 
         public long writeLogFileDownloadTime(DateTime timeFrom, DateTime timeTo)
         {
-            long erg = 0;
-            String existingText = "";
-
             String nlogPath = logPath + logFileName + GetDateName() + ".log";
 
             if (File.Exists(nlogPath))
@@ -101,7 +98,7 @@ namespace UpdateDRALAVIA
             
 
 
-            return erg;
+            return 0;
         }
 
         private string GetDateName()
