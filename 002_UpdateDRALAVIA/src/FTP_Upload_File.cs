@@ -10,18 +10,17 @@ namespace UpdateDRALAVIA
         /// Upload someFile to an FTP server.
         /// </summary>
         /// <param name="FilePath">Fullpath to file.</param>
-        /// <param name="ServerFolder">url to ftp server.</param>
+        /// <param name="ServerFile">url of the file on the ftp server.</param>
         /// <param name="accountName">username to an authenticated ftp server.</param>
         /// <param name="password">password to the server.</param>
         /// 
-        public static int upload(string FilePath, string ServerFolder, string accountName, string password)
+        public static int upload(string FilePath, string ServerFile, string accountName, string password)
         {
 
             int success = 0;
             Logfile log = new Logfile();
-            // ServerFolder must be the full target URI including the file name, since an FTP
-            // upload request names the file it creates.
-            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(ServerFolder));
+            // An FTP upload request names the file it creates.
+            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(new Uri(ServerFile));
             request.Method = WebRequestMethods.Ftp.UploadFile;
             request.Credentials = new NetworkCredential(accountName, password);
 
