@@ -6,7 +6,7 @@ namespace UpdateDRALAVIA.Tests
 {
     public class HelperTests
     {
-        // J9: a missing UpdateConfigs.config is made with its defaults: restart with a new updater, keep the pictures
+        // a missing UpdateConfigs.config is made with its defaults: restart with a new updater, keep the pictures
         [Fact]
         public void MissingUpdateConfigsIsCreatedWithItsDefaults()
         {
@@ -19,7 +19,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J9: deleteWholePics=1 deletes the pictures once
+        // deleteWholePics=1 deletes the pictures once
         [Fact]
         public void RemovePicsIsTrueOnceThenFalse()
         {
@@ -34,7 +34,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J10: exception entries are appended; without an exception a debug line is written
+        // exception entries are appended; without an exception a debug line is written
         [Fact]
         public void WriteLogFileAppendsEntries()
         {
@@ -51,7 +51,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J10: the download time replaces the day's file of its prefix, with the span from start to end
+        // the download time replaces the day's file of its prefix, with the span from start to end
         [Fact]
         public void DownloadTimeReplacesTheDaysFileWithAPositiveSpan()
         {
@@ -69,7 +69,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J11: a file is put on the FTP server
+        // a file is put on the FTP server
         [Fact]
         public void UploadPutsAFileOnTheServer()
         {

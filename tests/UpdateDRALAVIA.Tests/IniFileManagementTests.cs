@@ -15,7 +15,7 @@ namespace UpdateDRALAVIA.Tests
             return files.Select(file => file.ToString()).OrderBy(entry => entry).ToArray();
         }
 
-        // J8: the files in the subfolders, with their times; no .db files and none at the top
+        // the files in the subfolders, with their times; no .db files and none at the top
         [Fact]
         public void FillNewIniFileListsTheFilesInSubfoldersWithTheirTimes()
         {
@@ -37,7 +37,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J8: the server's entries that are missing or changed locally, and always update.ini
+        // the server's entries that are missing or changed locally, and always update.ini
         [Fact]
         public void CompareIniFilesGivesTheMissingAndChangedEntriesAndUpdateIni()
         {
@@ -56,7 +56,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J8: a written value reads back; what is not there reads empty and is logged
+        // a written value reads back; what is not there reads empty and is logged
         [Fact]
         public void IniValuesReadBackAndMissingOnesAreLogged()
         {

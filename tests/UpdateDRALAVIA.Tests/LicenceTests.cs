@@ -12,7 +12,7 @@ namespace UpdateDRALAVIA.Tests
             return new MemoryStream(Encoding.UTF8.GetBytes(text));
         }
 
-        // J6: only the key derived from the drive's serial is right
+        // only the key derived from the drive's serial is right
         [Fact]
         public void KeyRefusesAnEmptyAndAWrongKey()
         {
@@ -24,7 +24,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J5: on the server's list the licence is unlimited; off it the openings count down, and 0 blocks
+        // on the server's list the licence is unlimited; off it the openings count down, and 0 blocks
         [Fact]
         public void OpeningsFollowTheServerLicenceList()
         {
@@ -53,7 +53,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J5: a blocked licence stays blocked when its key is not on the server's list
+        // a blocked licence stays blocked when its key is not on the server's list
         [Fact]
         public void BlockedLicenceOffTheListStaysBlocked()
         {

@@ -6,7 +6,7 @@ namespace UpdateDRALAVIA.Tests
 {
     public class ProgramTests
     {
-        // J1: without a licence for this machine the start ends at the gate
+        // without a licence for this machine the start ends at the gate
         [Fact]
         public void StartWithoutLicenceEndsAtTheGate()
         {
@@ -20,7 +20,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J4: the new updater and its config are taken from %temp%, then the updater is restarted
+        // the new updater and its config are taken from %temp%, then the updater is restarted
         [Fact]
         public void SwitchUpdateApplicationSwapsInTheNewUpdaterAndRestartsIt()
         {
@@ -40,7 +40,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J4, J10: an updater that is in use cannot be replaced: it is kept, and this is written to
+        // an updater that is in use cannot be replaced: it is kept, and this is written to
         // SwitchUpdateApplication's own log
         [Fact]
         public void SwitchUpdateApplicationLogsAnUpdaterItCannotReplace()

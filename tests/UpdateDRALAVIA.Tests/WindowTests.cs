@@ -10,7 +10,7 @@ namespace UpdateDRALAVIA.Tests
     {
         private static readonly DateTime Listed = new DateTime(2020, 1, 2, 3, 4, 5);
 
-        // J2, RestartUpload=1 (the default): the new updater comes from the server and is swapped in by SwitchUpdateApplication
+        // RestartUpload=1 (the default): the new updater comes from the server and is swapped in by SwitchUpdateApplication
         [Fact]
         public void UploadFetchesTheNewUpdaterAndHandsOverToSwitchUpdateApplication()
         {
@@ -31,7 +31,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J2: with the server unreachable the failure is logged and the window closes
+        // with the server unreachable the failure is logged and the window closes
         [Fact]
         public void UploadLogsAnUnreachableServer()
         {
@@ -44,7 +44,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J2, RestartUpload=0: the Download window runs instead
+        // RestartUpload=0: the Download window runs instead
         [Fact]
         public void UploadWithoutRestartRunsTheDownloadWindow()
         {
@@ -63,7 +63,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J3: missing and changed files arrive with the listed times; a second run fetches nothing more
+        // missing and changed files arrive with the listed times; a second run fetches nothing more
         [Fact]
         public void DownloadBringsTheLocalFilesUpToTheServerList()
         {
@@ -96,7 +96,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J3: deleteWholePics=1 deletes the local pictures before the lists are compared
+        // deleteWholePics=1 deletes the local pictures before the lists are compared
         [Fact]
         public void DownloadDeletesThePicturesWhenAskedTo()
         {
@@ -115,7 +115,7 @@ namespace UpdateDRALAVIA.Tests
             }
         }
 
-        // J3: a local key that is not on the server's licence list fetches nothing
+        // a local key that is not on the server's licence list fetches nothing
         [Fact]
         public void DownloadWithAKeyOffTheServerListFetchesNothing()
         {
